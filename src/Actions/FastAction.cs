@@ -1,0 +1,17 @@
+using Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions;
+
+namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
+    public class FastAction : BaseClientAction {
+
+        private FastAction(string targetNode) {
+            nodes.Add(NodeType.TargetNode, targetNode);
+            ActionName = "FastAction";
+            Scheme = "net.tcp://";
+            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpFastBinding.Binding;
+        }
+
+        public static IClientAction GetAction(string targetNode) {
+            return new FastAction(targetNode);
+        }
+    }
+}

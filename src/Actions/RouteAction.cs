@@ -1,0 +1,16 @@
+namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
+    public class RouteAction : BaseClientAction {
+
+        private RouteAction(string routerNode, string targetNode) {
+            nodes.Add(NodeType.ViaNode, routerNode);
+            nodes.Add(NodeType.TargetNode, targetNode);
+            ActionName = "RouteAction";
+            Scheme = "net.tcp://";
+            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpStreamBinding.Binding;
+        }
+
+        public static IClientAction GetAction(string routerNode, string targetNode) {
+            return new RouteAction(routerNode, targetNode);
+        }
+    }
+}

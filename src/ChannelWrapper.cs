@@ -1,0 +1,78 @@
+using System;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+
+namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
+    public class ChannelWrapper<T> : IChannelWrapper<T>, IDisposable {
+        #region Dispose
+        // Track whether Dispose has been called.
+        private bool disposed;
+
+        // IDisposable implementation
+        public void Dispose() {
+          Dispose(true);
+
+          // This object will be cleaned up by the Dispose method. 
+          // Therefore, you should call GC.SupressFinalize to
+          // take this object off the finalization queue
+          // and prevent finalization code for this object
+          // from executing a second time.
+          System.GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing) {
+          // Check to see if Dispose has already been called.
+          if (!disposed) {
+            // If disposing equals true, dispose all managed 
+            // and unmanaged resources.
+              if (disposing) {
+
+                  try {
+                      // Dispose managed resources.
+                      if (channel != null) {
+                          ((ICommunicationObject)(IChannel)(Object)channel).Close();
+                      }
+                  }
+                  catch (CommunicationException) {
+                      ((IChannel)(Object)channel).Abort();
+                  }
+                  catch (TimeoutException) {
+                      ((IChannel)(Object)channel).Abort();
+                  }
+                  catch (System.Exception) {
+                      ((IChannel)(Object)channel).Abort();
+                      throw;
+                  }
+                  finally {
+                      channel = default(T);
+                  }
+              }
+          }
+          disposed = true;
+        }
+        #endregion
+
+        public ChannelWrapper(T channel) {
+            this.channel = channel;
+            if (((IChannel)(Object)channel).State != CommunicationState.Opened && ((IChannel)(Object)channel).State != CommunicationState.Opening)
+            {
+                ((ICommunicationObject)(IChannel)(Object)channel).Open();
+            }
+        }
+
+        public T Proxy {
+            get {
+                return channel;
+            }
+
+            set {
+                if (channel == null) {
+                    channel = value;
+                        ((ICommunicationObject)(IChannel)(Object)channel).Open();
+                }
+            }
+        }
+
+        private T channel;
+    }
+}
