@@ -6,7 +6,6 @@ using Autodesk.Revit.RS.Common.ClientServer.Helper.Exceptions;
 using Autodesk.Revit.RS.Common.ClientServer.Helper.Utils;
 using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Local;
 using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Model;
-using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Admin;
 
 namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
     public class ProxyManager : IProxyManager, System.IDisposable {
