@@ -104,6 +104,9 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
                 // and unmanaged resources.
                 if (disposing) {
                     // Dispose managed resources.
+                    foreach (IChannelFactory f in channelFactoryCache.Values) {
+                        f.Close();
+                    }
                     if (rwl != null) {
                         rwl.Dispose();
                         rwl = null;

@@ -126,6 +126,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
 				    channel.Faulted += new EventHandler(HandleFaultedChannel);
 				    channelCache.Add(channelKey, channel);
 			    }
+			    return (T)channelCache[channelKey];
 		    } finally
 		    {
 			    if (rwl.IsWriteLockHeld)
@@ -137,7 +138,6 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
 				   rwl.ExitUpgradeableReadLock();
 			    }
 		    }
-		    return (T)channelCache[channelKey];
 	    }
 
         protected void HandleFaultedChannel(object sender, EventArgs e)

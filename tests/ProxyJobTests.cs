@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading;
 using Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions;
 using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Local;
 using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Model;
@@ -94,6 +95,36 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Tests {
                 Assert.NotSame(shared, next.Proxy);
                 Assert.Equal(Reply<IModelService>("net.tcp://", node, "tcpbuffer"), next.Proxy.Echo("hi"));
             }
+        }
+
+        [Fact]
+        public void CachedProxyIsHandedOutWhileOtherThreadsReplaceIt() {
+            // Each thread closes the shared channel, so the others keep finding it closed and replacing it.
+            string node = server.Node("tcpfast");
+            Exception failure = null;
+            Thread[] threads = new Thread[8];
+            for (int i = 0; i < threads.Length; i++) {
+                threads[i] = new Thread(() => {
+                    try {
+                        for (int n = 0; n < 15; n++) {
+                            try {
+                                ProxyProvider.Instance.GetFastProxy<ILocalService>(node).Dispose();
+                            }
+                            catch (ObjectDisposedException) {
+                                // Another thread closed the shared channel before this one wrapped it.
+                            }
+                        }
+                    }
+                    catch (Exception e) {
+                        failure = e;
+                    }
+                });
+                threads[i].Start();
+            }
+            foreach (Thread thread in threads) {
+                thread.Join();
+            }
+            Assert.Null(failure);
         }
     }
 }
