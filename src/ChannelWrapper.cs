@@ -30,17 +30,17 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
                   try {
                       // Dispose managed resources.
                       if (channel != null) {
-                          ((ICommunicationObject)(IChannel)(Object)channel).Close();
+                          ((IChannel)channel).Close();
                       }
                   }
                   catch (CommunicationException) {
-                      ((IChannel)(Object)channel).Abort();
+                      ((IChannel)channel).Abort();
                   }
                   catch (TimeoutException) {
-                      ((IChannel)(Object)channel).Abort();
+                      ((IChannel)channel).Abort();
                   }
                   catch (System.Exception) {
-                      ((IChannel)(Object)channel).Abort();
+                      ((IChannel)channel).Abort();
                       throw;
                   }
                   finally {
@@ -54,9 +54,9 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
 
         public ChannelWrapper(T channel) {
             this.channel = channel;
-            if (((IChannel)(Object)channel).State != CommunicationState.Opened && ((IChannel)(Object)channel).State != CommunicationState.Opening)
+            if (((IChannel)channel).State != CommunicationState.Opened && ((IChannel)channel).State != CommunicationState.Opening)
             {
-                ((ICommunicationObject)(IChannel)(Object)channel).Open();
+                ((IChannel)channel).Open();
             }
         }
 
@@ -68,7 +68,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
             set {
                 if (channel == null) {
                     channel = value;
-                        ((ICommunicationObject)(IChannel)(Object)channel).Open();
+                        ((IChannel)channel).Open();
                 }
             }
         }

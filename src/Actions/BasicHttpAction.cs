@@ -30,7 +30,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
         public override void CustomizeChannelFactory<T>(ChannelFactory<T> channelFactory) {
             foreach (OperationDescription operation in channelFactory.Endpoint.Contract.Operations) {
                 DataContractSerializerOperationBehavior dataContractBehavior =
-                    operation.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                    operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 if (dataContractBehavior != null) {
                     dataContractBehavior.MaxItemsInObjectGraph = int.MaxValue;
                 }

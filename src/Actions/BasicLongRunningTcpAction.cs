@@ -34,7 +34,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions
 			foreach (OperationDescription operation in channelFactory.Endpoint.Contract.Operations)
 			{
 				DataContractSerializerOperationBehavior serializerBehavior =
-					operation.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+					operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
 				if (serializerBehavior != null)
 				{
 					serializerBehavior.MaxItemsInObjectGraph = int.MaxValue;
