@@ -32,26 +32,23 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
                 rwl.EnterUpgradeableReadLock();
                 if (!channelFactoryCache.ContainsKey(channelFactoryKeyName)) {
                     rwl.EnterWriteLock();
-                    ChannelFactory<T> f = new ChannelFactory<T>(clientAction.ClientBinding.GetBinding(), endpointAddress);
-                    clientAction.CustomizeChannelFactory<T>(f);
-                    channelFactoryCache.Add(channelFactoryKeyName, f);
+                    ChannelFactory<T> channelFactory = new ChannelFactory<T>(clientAction.ClientBinding.GetBinding(), endpointAddress);
+                    clientAction.CustomizeChannelFactory<T>(channelFactory);
+                    channelFactoryCache.Add(channelFactoryKeyName, channelFactory);
                 }
                 T channel;
-                channel = default(T);
 
-                    if (clientAction.HasViaNode()) {
-                        System.Uri via = GetUri(proxyManager.GetRelativeAddressFromFactory(typeof(ILocalService)), clientAction);
-                        channel = ((ChannelFactory<T>)channelFactoryCache[channelFactoryKeyName]).CreateChannel(endpointAddress, via);
-                    } else {
-                        channel = ((ChannelFactory<T>)channelFactoryCache[channelFactoryKeyName]).CreateChannel();
-                    }
-                    IChannelWrapper<T> channelWrapper = new ChannelWrapper<T>(channel);
-                    clientProxy =  new ClientProxy<T>(channelWrapper);
+                if (clientAction.HasViaNode()) {
+                    System.Uri via = GetUri(proxyManager.GetRelativeAddressFromFactory(typeof(ILocalService)), clientAction);
+                    channel = ((ChannelFactory<T>)channelFactoryCache[channelFactoryKeyName]).CreateChannel(endpointAddress, via);
+                } else {
+                    channel = ((ChannelFactory<T>)channelFactoryCache[channelFactoryKeyName]).CreateChannel();
+                }
+                clientProxy = new ClientProxy<T>(new ChannelWrapper<T>(channel));
             }
             catch (System.Exception e) {
                 LogUtils.LogMessage(e);
-                ProxyGenerationException proxyException = new ProxyGenerationException("A problem occurred generating a proxy for the client action, " + clientAction.ToString() );
-                throw proxyException;
+                throw new ProxyGenerationException("A problem occurred generating a proxy for the client action, " + clientAction.ToString());
             }
             finally {
                 if (rwl.IsWriteLockHeld) {
@@ -104,8 +101,8 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
                 // and unmanaged resources.
                 if (disposing) {
                     // Dispose managed resources.
-                    foreach (IChannelFactory f in channelFactoryCache.Values) {
-                        f.Close();
+                    foreach (IChannelFactory channelFactory in channelFactoryCache.Values) {
+                        channelFactory.Close();
                     }
                     if (rwl != null) {
                         rwl.Dispose();
