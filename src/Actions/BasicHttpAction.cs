@@ -9,7 +9,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
         private BasicHttpAction(string targetNode) {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "BasicHttpAction";
-            Scheme = "http://";
+            Scheme = ActionScheme.HTTP_SCHEME;
             ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.HttpBasicBinding.Binding;
         }
 

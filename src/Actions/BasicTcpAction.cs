@@ -10,7 +10,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
         private BasicTcpAction(string targetNode) {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "BasicAction";
-            Scheme = "net.tcp://";
+            Scheme = ActionScheme.TCP_SCHEME;
             ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpBufferBinding.Binding;
         }
 

@@ -6,7 +6,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
         private FastAction(string targetNode) {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "FastAction";
-            Scheme = "net.tcp://";
+            Scheme = ActionScheme.TCP_SCHEME;
             ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpFastBinding.Binding;
         }
 

@@ -7,7 +7,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
         private ForwardAction(string targetNode) {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "ForwardAction";
-            Scheme = "net.tcp://";
+            Scheme = ActionScheme.TCP_SCHEME;
             ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpStreamBinding.Binding;
         }
 

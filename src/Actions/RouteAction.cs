@@ -5,7 +5,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
             nodes.Add(NodeType.ViaNode, routerNode);
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "RouteAction";
-            Scheme = "net.tcp://";
+            Scheme = ActionScheme.TCP_SCHEME;
             ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpStreamBinding.Binding;
         }
 

@@ -10,7 +10,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
         private StreamAction(string targetNode) {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "StreamAction";
-            Scheme = "net.tcp://";
+            Scheme = ActionScheme.TCP_SCHEME;
             ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpStreamBinding.Binding;
         }
 
