@@ -39,11 +39,11 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
         public IClientProxy<T> GetStreamedProxy<T>(string targetNode, bool useCache) {
             if (useCache)
             {
-                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.StreamAction.GetAction(targetNode))));
+                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, StreamAction.GetAction(targetNode))));
             }
             else
             {
-                return proxyManager.GetProxy<T>(Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.StreamAction.GetAction(targetNode));
+                return proxyManager.GetProxy<T>(StreamAction.GetAction(targetNode));
             }
 
         }
@@ -54,11 +54,11 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
         public IClientProxy<T> GetBufferedProxy<T>(string targetNode, bool useCache) {
             if (useCache)
             {
-                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.BasicTcpAction.GetAction(targetNode))));
+                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, BasicTcpAction.GetAction(targetNode))));
             }
             else
             {
-                return proxyManager.GetProxy<T>(Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.BasicTcpAction.GetAction(targetNode));
+                return proxyManager.GetProxy<T>(BasicTcpAction.GetAction(targetNode));
             }
         }
 
@@ -68,11 +68,11 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
         public IClientProxy<T> GetLongRunningBufferedProxy<T>(string targetNode, bool useCache) {
             if (useCache)
             {
-                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.BasicLongRunningTcpAction.GetAction(targetNode))));
+                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, BasicLongRunningTcpAction.GetAction(targetNode))));
             }
             else
             {
-                return proxyManager.GetProxy<T>(Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.BasicLongRunningTcpAction.GetAction(targetNode));
+                return proxyManager.GetProxy<T>(BasicLongRunningTcpAction.GetAction(targetNode));
             }
         }
 
@@ -82,11 +82,11 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
         public IClientProxy<T> GetRoutedProxy<T>(string routerNode, string targetNode, bool useCache) {
             if (useCache)
             {
-                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(routerNode + targetNode, Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.RouteAction.GetAction(routerNode, targetNode))));
+                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(routerNode + targetNode, RouteAction.GetAction(routerNode, targetNode))));
             }
             else
             {
-                return proxyManager.GetProxy<T>(Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.RouteAction.GetAction(routerNode, targetNode));
+                return proxyManager.GetProxy<T>(RouteAction.GetAction(routerNode, targetNode));
             }
         }
 
@@ -96,11 +96,11 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy {
         public IClientProxy<T> GetFastProxy<T>(string targetNode, bool useCache) {
             if (useCache)
             {
-                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.FastAction.GetAction(targetNode))));
+                return new ClientProxy<T>(new ChannelWrapper<T>(GetChannelFromCache<T>(targetNode, FastAction.GetAction(targetNode))));
             }
             else
             {
-                return proxyManager.GetProxy<T>(Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions.FastAction.GetAction(targetNode));
+                return proxyManager.GetProxy<T>(FastAction.GetAction(targetNode));
             }
         }
 

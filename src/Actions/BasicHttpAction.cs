@@ -10,7 +10,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "BasicHttpAction";
             Scheme = ActionScheme.HTTP_SCHEME;
-            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.HttpBasicBinding.Binding;
+            ClientBinding = Bindings.HttpBasicBinding.Binding;
         }
 
         public static IClientAction GetAction(string targetNode) {

@@ -11,7 +11,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "BasicAction";
             Scheme = ActionScheme.TCP_SCHEME;
-            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpBufferBinding.Binding;
+            ClientBinding = Bindings.TcpBufferBinding.Binding;
         }
 
         public static IClientAction GetAction(string targetNode) {

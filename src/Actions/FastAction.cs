@@ -7,7 +7,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "FastAction";
             Scheme = ActionScheme.TCP_SCHEME;
-            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpFastBinding.Binding;
+            ClientBinding = Bindings.TcpFastBinding.Binding;
         }
 
         public static IClientAction GetAction(string targetNode) {

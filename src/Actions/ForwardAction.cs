@@ -8,7 +8,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "ForwardAction";
             Scheme = ActionScheme.TCP_SCHEME;
-            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpStreamBinding.Binding;
+            ClientBinding = Bindings.TcpStreamBinding.Binding;
         }
 
         public static IClientAction GetAction(string targetNode) {

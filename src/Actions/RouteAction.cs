@@ -6,7 +6,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "RouteAction";
             Scheme = ActionScheme.TCP_SCHEME;
-            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpStreamBinding.Binding;
+            ClientBinding = Bindings.TcpStreamBinding.Binding;
         }
 
         public static IClientAction GetAction(string routerNode, string targetNode) {

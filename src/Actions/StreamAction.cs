@@ -11,7 +11,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions {
             nodes.Add(NodeType.TargetNode, targetNode);
             ActionName = "StreamAction";
             Scheme = ActionScheme.TCP_SCHEME;
-            ClientBinding = Autodesk.Revit.RS.Common.ClientServer.Proxy.Bindings.TcpStreamBinding.Binding;
+            ClientBinding = Bindings.TcpStreamBinding.Binding;
         }
 
         public static IClientAction GetAction(string targetNode) {
